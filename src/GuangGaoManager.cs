@@ -42,6 +42,7 @@ public class GuangGaoManager : MonoBehaviour {
     {
         //读取插屏广告统计次数
         ChaPingAddUp = PlayerPrefs.GetInt("ChaPingAddUp");
+        ShowBanner();
     }
 
     //广告预加载成功

@@ -323,12 +323,11 @@ public class Manager : MonoBehaviour
             }
             if (IsTaptic)
             {
-                // Loaded text is always English, even when IsChinese is set.
-                TaptipButtonText.text = "VIBRATION : ON";
+                TaptipButtonText.text = IsChinese ? "震动 : 开" : "VIBRATION : ON";
             }
             else
             {
-                TaptipButtonText.text = "VIBRATION : OFF";
+                TaptipButtonText.text = IsChinese ? "震动 : 关" : "VIBRATION : OFF";
             }
         }
 
@@ -359,9 +358,8 @@ public class Manager : MonoBehaviour
     //HP按钮
     public void HpButtonFunction()
     {
-        // Spending a life does not revive the player; it leads through NoThanksButtonFunction to a
-        // scene reload.
+        // Spending a life revives the player, as the rewarded ad does.
         CountHp(-1);
-        NoThanksButtonFunction(false);
+        ReStart();
     }
 }
