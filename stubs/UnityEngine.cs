@@ -295,7 +295,7 @@ namespace UnityEngine
             Call("Update", b => b.started);
             foreach (var timer in Timers.Where(t => t.At <= Time.time + 1e-4f).OrderBy(t => t.At).ToArray())
             {
-                if (!Timers.Remove(timer) || timer.Owner.destroyed) continue;
+                if (!Timers.Remove(timer) || timer.Owner.gameObject.destroyed) continue;
                 if (timer.Routine != null)
                 {
                     Resume(timer);
