@@ -189,8 +189,7 @@ namespace UnityEngine
         public void SetParent(Transform newParent)
         {
             var keep = position;
-            if (parent == null) Engine.Roots.Remove(gameObject);
-            else parent.children.Remove(this);
+            Detach();
             parent = newParent;
             if (parent == null) Engine.Roots.Add(gameObject);
             else parent.children.Add(this);
@@ -198,6 +197,13 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) => position += translation;
+
+        /// <summary>Takes this out of its parent's children, or out of the scene's roots.</summary>
+        internal void Detach()
+        {
+            if (parent == null) Engine.Roots.Remove(gameObject);
+            else parent.children.Remove(this);
+        }
     }
 
     public class Behaviour : Component
@@ -316,8 +322,7 @@ namespace UnityEngine
                 if (due.Item1 is GameObject g)
                 {
                     g.MarkDestroyed();
-                    if (g.transform.parent == null) Roots.Remove(g);
-                    else g.transform.parent.children.Remove(g.transform);
+                    g.transform.Detach();
                 }
             }
             Input.EndFrame();
