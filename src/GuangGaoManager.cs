@@ -2,8 +2,8 @@ using UnityEngine;
 
 
 /// <summary>
-/// Wraps the TGSDK calls for interstitial, rewarded and banner ads. The close callback handles both
-/// the revive result and the return to the start scene.
+/// Wraps the TGSDK calls for interstitial, rewarded and banner ads. The rewarded ad's close callback
+/// handles both the revive result and the return to the start scene; an interstitial's close does nothing.
 /// </summary>
 public class GuangGaoManager : MonoBehaviour {
 
@@ -105,7 +105,7 @@ public class GuangGaoManager : MonoBehaviour {
             }
 
             //广告关闭的回调函数
-            Together.TGSDK.AdCloseCallback = OnAdClose;
+            Together.TGSDK.AdCloseCallback = null;
         }
             
     }
@@ -137,14 +137,14 @@ public class GuangGaoManager : MonoBehaviour {
     //激励广告
     public void ShowGuangGao()
     {
-        // Stops the death countdown so the scene is not reloaded while the rewarded ad is open.
-        Manager._Manager.CancelInvoke("TimeGoBack_Text");
         print("按下激励广告按钮");
 
 
         //可以播出广告
         if (Together.TGSDK.CouldShowAd("YOUR_REWARD_SCENE_ID"))
         {
+            // Stops the death countdown so the scene is not reloaded while the rewarded ad is open.
+            Manager._Manager.CancelInvoke("TimeGoBack_Text");
             print("激励广告播放成功");
             //播出广告
             Together.TGSDK.ShowAd("YOUR_REWARD_SCENE_ID");

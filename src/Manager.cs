@@ -358,8 +358,11 @@ public class Manager : MonoBehaviour
     //HP按钮
     public void HpButtonFunction()
     {
-        // Spending a life revives the player, as the rewarded ad does.
-        CountHp(-1);
-        ReStart();
+        // Spending a life revives the player, as the rewarded ad does; with no life left it does nothing.
+        if (HP > 0)
+        {
+            CountHp(-1);
+            ReStart();
+        }
     }
 }

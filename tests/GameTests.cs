@@ -214,6 +214,10 @@ public class JobTests : GameTest
         Assert.Equal(-4, Map.position.z, 1e-3f);
         Example.Start();
         Assert.Equal("0", Text("StartPanel/HP/Text"));
+        Lose(70);
+        Do("tap hp");
+        Assert.Equal("0", Text("StartPanel/HP/Text"));
+        Assert.True(Shown("Manager/DiePanel"));
     }
 
     [Fact]
@@ -237,6 +241,8 @@ public class JobTests : GameTest
         Lose();
         Do("tap nothanks");
         Assert.Equal("YOUR_INTERSTITIAL_SCENE_ID", TGSDK.OpenAd);
+        Assert.Equal(0, PlayerPrefs.GetInt("ChaPingAddUp"));
+        Do("frames 2", "ad skipped", "frames 2");
         Assert.Equal(0, PlayerPrefs.GetInt("ChaPingAddUp"));
     }
 
