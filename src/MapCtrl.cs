@@ -266,21 +266,21 @@ public class MapCtrl : MonoBehaviour
             {
                 for (int i = 0; i < PartNumber; i++)
                 {
-                    int Random = 0;
+                    int PartID = 0;
                     if (PlayerPrefs.GetInt("LevelID") < 10)
                     {
                         // Below stage 10 the last 20 pool entries are excluded; the pool must hold
                         // more than 20 entries or Range returns 0 every time.
-                        Random = PartIDs[UnityEngine.Random.Range(0, PartIDs.Count - 20)];
+                        PartID = PartIDs[Random.Range(0, PartIDs.Count - 20)];
                     }
                     else
                     {
-                        Random = PartIDs[UnityEngine.Random.Range(0, PartIDs.Count)];
+                        PartID = PartIDs[Random.Range(0, PartIDs.Count)];
                     }
 
                     // Saved per slot so a retry of the same stage rebuilds an identical track.
-                    PlayerPrefs.SetInt("PartOrder" + i, Random);
-                    BornMap(AllPartsPrefab[Random], i);
+                    PlayerPrefs.SetInt("PartOrder" + i, PartID);
+                    BornMap(AllPartsPrefab[PartID], i);
                 }
             }
             else
