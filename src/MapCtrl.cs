@@ -206,7 +206,7 @@ public class MapCtrl : MonoBehaviour
         ChangeLevelIDTip();
 
         // 拿到地板材质
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < GroundMat.Length; i++)
         {
             GroundMat[i] = transform.Find("Ground" + i).GetComponent<MeshRenderer>().material;
         }
