@@ -164,7 +164,7 @@ public class SkinManager : MonoBehaviour {
     {
         transform.Find("SkinPanel/Title/SkinNumber/NumberText").GetComponent<Text>().text = UnlockedSkinNumber + "/" + (AllHoleSkins.Length + AllBallSkins.Length);
         // Fraction of all skins unlocked, e.g. 5 of 18 gives 0.28.
-        transform.Find("SkinPanel/Title/SkinNumber/Fill").GetComponent<Image>().fillAmount = (float)UnlockedSkinNumber / (float)(AllHoleSkins.Length + AllBallSkins.Length);
+        transform.Find("SkinPanel/Title/SkinNumber/Fill").GetComponent<Image>().fillAmount = (float)UnlockedSkinNumber / (AllHoleSkins.Length + AllBallSkins.Length);
     }
 
     /// <summary>
